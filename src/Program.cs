@@ -11,7 +11,7 @@ namespace DbBackup
         /// (接続文字列、DB名、保存先、付加名称、完全/差分、自動新規/自動追記)
         /// </summary>
         [STAThread]
-        static void Main(string[] args)
+        internal static void Main(string[] args)
         {
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
