@@ -328,7 +328,7 @@ namespace SqlServerStandIn
         {
             private readonly MemoryStream buffer = new MemoryStream();
             private readonly BinaryWriter writer;
-            private bool[] maxColumns;
+            private bool maxColumns;
             private static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
 
             public Reply() { writer = new BinaryWriter(buffer); }
@@ -399,7 +399,7 @@ namespace SqlServerStandIn
             //NVARCHAR(4000) の列、max なら NVARCHAR(MAX)
             public void Columns(bool max, params string[] names)
             {
-                maxColumns = names.Select(n => max).ToArray();
+                maxColumns = max;
                 writer.Write((byte)0x81);
                 writer.Write((ushort)names.Length);
                 foreach (string name in names)
@@ -416,26 +416,26 @@ namespace SqlServerStandIn
             public void Row(params string[] values)
             {
                 writer.Write((byte)0xD1);
-                for (int i = 0; i < values.Length; i++)
+                foreach (string value in values)
                 {
-                    byte[] data = values[i] == null ? null : Encoding.Unicode.GetBytes(values[i]);
-                    if (!maxColumns[i])
+                    byte[] data = value == null ? null : Encoding.Unicode.GetBytes(value);
+                    if (maxColumns)
                     {
-                        writer.Write((ushort)(data == null ? 0xFFFF : data.Length));
-                    }
-                    else
-                    {
+                        //PLP: 全体の長さ、チャンク、終端
                         writer.Write(data == null ? ulong.MaxValue : (ulong)data.Length);
                         if (data == null) continue;
                         if (data.Length > 0)
                         {
                             writer.Write(data.Length);
+                            writer.Write(data);
                         }
-                        writer.Write(data);
                         writer.Write(0);
-                        continue;
                     }
-                    if (data != null) writer.Write(data);
+                    else
+                    {
+                        writer.Write((ushort)(data == null ? 0xFFFF : data.Length));
+                        if (data != null) writer.Write(data);
+                    }
                 }
             }
 
