@@ -117,8 +117,8 @@ namespace Microsoft.SqlServer.Management.Smo
         public bool Indexes { get; set; }
         public bool DriAll { get; set; }
         public bool EnforceScriptingOptions { get; set; }
-        public bool PrimaryObject { get; set; } = true;
-        public bool SchemaQualify { get; set; } = true;
+        public bool PrimaryObject { get; set; }
+        public bool SchemaQualify { get; set; }
         public bool AppendToFile { get; set; }
         public Encoding Encoding { get; set; } = Encoding.Unicode;
         public bool ToFileOnly { get; set; }
