@@ -826,6 +826,7 @@ namespace DbBackup
 
                 int iofile = 0;
 
+                Directory.CreateDirectory($@"{ClsCommon.WkBackupFld}\StoredProcedure\");
                 foreach (string file in Directory.GetFiles($@"{ClsCommon.WkBackupFld}\StoredProcedure\", "*.sql"))
                 {
                     iofile = iofile + 1;
@@ -1304,6 +1305,7 @@ namespace DbBackup
 
                 int iofile = 0;
 
+                Directory.CreateDirectory($@"{ClsCommon.WkBackupFld}\UserDefinedFunction\");
                 foreach (string file in Directory.GetFiles($@"{ClsCommon.WkBackupFld}\UserDefinedFunction\", "*.sql"))
                 {
                     iofile = iofile + 1;
@@ -1420,6 +1422,7 @@ namespace DbBackup
 
                 int iofile = 0;
 
+                Directory.CreateDirectory($@"{ClsCommon.WkBackupFld}\View\");
                 foreach (string file in Directory.GetFiles($@"{ClsCommon.WkBackupFld}\View\", "*.sql"))
                 {
                     iofile = iofile + 1;
@@ -1536,6 +1539,7 @@ namespace DbBackup
 
                 int iofile = 0;
 
+                Directory.CreateDirectory($@"{ClsCommon.WkBackupFld}\Table\");
                 foreach (string file in Directory.GetFiles($@"{ClsCommon.WkBackupFld}\Table\", "*.sql"))
                 {
                     iofile = iofile + 1;

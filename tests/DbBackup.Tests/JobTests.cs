@@ -159,10 +159,15 @@ namespace DbBackup.Tests
             {
                 app.Start();
                 app.Connect();
+                app.Check("NoFullDb");
                 app.Check("StockDb");
                 app.Click("btnAllExp");
                 Assert.Equal(4, app.Messages.Count(m => m.EndsWith("移出が完了しました。(ログ出力あり)")));
             }
+            //NoFullDb はテーブルのみ: 新しい保存先でも他の種類のログは 0 件で閉じる
+            string log = File.ReadAllText(Path.Combine(save, "NoFullDb", "StoredProcedure", "StoredProcedure.log"), ShiftJis);
+            Assert.Contains("DB内のストアド数:0", log);
+            Assert.Contains("オリジナルのストアド数:0", log);
             foreach (string file in new[] { @"StoredProcedure/AddStock.sql", @"UserDefinedFunction/fnItemsBelow.sql", @"View/LowStock.sql", @"Table/Item.sql" })
             {
                 Assert.True(File.Exists(Path.Combine(save, "StockDb", file)), file);
