@@ -154,7 +154,7 @@ namespace DbBackup
                     //strSaveNameが入っていると付加名称でバックアップ
                     if (strSaveName != "")
                     {
-                        strFileWizard = strFileWizard.Replace(TargetDbName.ToString(), TargetDbName + "_" + strSaveName);
+                        strFileWizard = strFileWizard.Replace(TargetDbName + ".bak", TargetDbName + "_" + strSaveName + ".bak");
                     }
 
                     this.Text = "バックアップ中:" + TargetDbName;
@@ -328,14 +328,14 @@ namespace DbBackup
                     strConnectString += "User ID=" + ClsCommon.CON_UID + ";Password=" + ClsCommon.CON_PW + ";";
                     //2021/06/04無名ユーザーLOGIN対策 END
                 }
-                SqlConnection cnn = new SqlConnection(strConnectString);
+                using SqlConnection cnn = new SqlConnection(strConnectString);
                 cnn.Open();
                 
                 SqlCommand cmnd = cnn.CreateCommand();
                 cmnd.CommandText = "select name from sys.databases";
 
                 //コネクションから読込をさせる
-                SqlDataReader reader = cmnd.ExecuteReader();
+                using SqlDataReader reader = cmnd.ExecuteReader();
                 cmnd.Dispose();
 
                 while (reader.Read())
@@ -402,7 +402,7 @@ namespace DbBackup
                     con.ServerInstance = TargetSvrInstance;
 
                     //ログインID、パスワード情報
-                    con.LoginSecure = false;
+                    con.LoginSecure = ClsCommon.CON_WIN == "True";
                     con.Login = ClsCommon.CON_UID;
                     con.Password = ClsCommon.CON_PW;
                     //2021/06/04無名ユーザーLOGIN対策 END
@@ -471,7 +471,7 @@ namespace DbBackup
             }
             finally
             {
-                Cursor.Current = Cursors.WaitCursor;
+                Cursor.Current = Cursors.Default;
             }
         }
 
@@ -669,7 +669,7 @@ namespace DbBackup
                     else
                     {
                         ClsCommon.WkBackupFileName = ClsCommon.WkBackupFileName.Replace("{0}", "");
-                        ClsCommon.WkBackupFileName = ClsCommon.WkBackupFileName.Replace(@"\\",@"\");
+                        ClsCommon.WkBackupFileName = ClsCommon.WkBackupFileName.Replace(ClsCommon.WkBackupFld + @"\\", ClsCommon.WkBackupFld + @"\");
                     }
                     ClsCommon.WkBackupFileName = ClsCommon.WkBackupFileName + @"\" + "StoredProcedure";
 
@@ -739,10 +739,16 @@ namespace DbBackup
                 cn.ServerInstance = TargetSvrInstance;
 
                 //ログインID、パスワード情報
-                cn.LoginSecure = false;
+                cn.LoginSecure = ClsCommon.CON_WIN == "True";
                 cn.Login = ClsCommon.CON_UID;
                 cn.Password = ClsCommon.CON_PW;
                 //2021/06/04無名ユーザーLOGIN対策 END
+
+                //frmMainから呼ばれた際は受け取った接続文字列で接続
+                if (this.strConnectString != "")
+                {
+                    cn.ConnectionString = this.strConnectString;
+                }
 
                 Server smosvr = new Server(cn);
 
@@ -768,7 +774,7 @@ namespace DbBackup
                 Database smodb = smosvr.Databases[TargetDbName];
 
                 //ログファイル準備
-                StreamWriter sw = new StreamWriter(SaveFileName + @"\" + "StoredProcedure.log", false, Encoding.GetEncoding("shift_jis"));
+                using StreamWriter sw = new StreamWriter(SaveFileName + @"\" + "StoredProcedure.log", false, Encoding.GetEncoding("shift_jis"));
                 sw.Write("StoredProcedure Log (Status:StoredProcedure名.sql)" + DateTime.Now.ToString() + System.Environment.NewLine);
                 sw.Write("※Status:0=同一、1=差異あり、None=オリジナル無し" + System.Environment.NewLine);
                 sw.Write("S:Name" + System.Environment.NewLine);
@@ -845,7 +851,7 @@ namespace DbBackup
             }
             finally
             {
-                Cursor.Current = Cursors.WaitCursor;
+                Cursor.Current = Cursors.Default;
             }
         }
         private string CheckOriginal(string TargetSrc, string TargetSrcName, string OriginalFld)
@@ -934,7 +940,7 @@ namespace DbBackup
                     else
                     {
                         ClsCommon.WkBackupFileName = ClsCommon.WkBackupFileName.Replace("{0}", "");
-                        ClsCommon.WkBackupFileName = ClsCommon.WkBackupFileName.Replace(@"\\",@"\");
+                        ClsCommon.WkBackupFileName = ClsCommon.WkBackupFileName.Replace(ClsCommon.WkBackupFld + @"\\", ClsCommon.WkBackupFld + @"\");
                     }
                     ClsCommon.WkBackupFileName = ClsCommon.WkBackupFileName + @"\" + "UserDefinedFunction" ;
 
@@ -1044,7 +1050,7 @@ namespace DbBackup
                     else
                     {
                         ClsCommon.WkBackupFileName = ClsCommon.WkBackupFileName.Replace("{0}", "");
-                        ClsCommon.WkBackupFileName = ClsCommon.WkBackupFileName.Replace(@"\\", @"\");
+                        ClsCommon.WkBackupFileName = ClsCommon.WkBackupFileName.Replace(ClsCommon.WkBackupFld + @"\\", ClsCommon.WkBackupFld + @"\");
                     }
                     ClsCommon.WkBackupFileName = ClsCommon.WkBackupFileName + @"\" + "View" ;
 
@@ -1151,7 +1157,7 @@ namespace DbBackup
                     else
                     {
                         ClsCommon.WkBackupFileName = ClsCommon.WkBackupFileName.Replace("{0}", "");
-                        ClsCommon.WkBackupFileName = ClsCommon.WkBackupFileName.Replace(@"\\", @"\");
+                        ClsCommon.WkBackupFileName = ClsCommon.WkBackupFileName.Replace(ClsCommon.WkBackupFld + @"\\", ClsCommon.WkBackupFld + @"\");
                     }
                     ClsCommon.WkBackupFileName = ClsCommon.WkBackupFileName + @"\" + "Table";
 
@@ -1224,10 +1230,16 @@ namespace DbBackup
                 cn.ServerInstance = TargetSvrInstance;
 
                 //ログインID、パスワード情報
-                cn.LoginSecure = false;
+                cn.LoginSecure = ClsCommon.CON_WIN == "True";
                 cn.Login = ClsCommon.CON_UID;
                 cn.Password = ClsCommon.CON_PW;
                 //2021/06/04無名ユーザーLOGIN対策 END
+
+                //frmMainから呼ばれた際は受け取った接続文字列で接続
+                if (this.strConnectString != "")
+                {
+                    cn.ConnectionString = this.strConnectString;
+                }
 
                 Server smosvr = new Server(cn);
 
@@ -1253,7 +1265,7 @@ namespace DbBackup
                 Database smodb = smosvr.Databases[TargetDbName];
 
                 //ログファイル準備
-                StreamWriter sw = new StreamWriter(SaveFileName + @"\" + "UserDefinedFunction.log", false, Encoding.GetEncoding("shift_jis"));
+                using StreamWriter sw = new StreamWriter(SaveFileName + @"\" + "UserDefinedFunction.log", false, Encoding.GetEncoding("shift_jis"));
 
                 sw.Write("UserDefinedFunction Log (Status:UserDefinedFunction名.sql)" + DateTime.Now.ToString() + System.Environment.NewLine);
                 sw.Write("※Status:0=同一、1=差異あり、None=オリジナル無し" + System.Environment.NewLine);
@@ -1324,7 +1336,7 @@ namespace DbBackup
             }
             finally
             {
-                Cursor.Current = Cursors.WaitCursor;
+                Cursor.Current = Cursors.Default;
             }
         }
         private bool ViewExp(string TargetDbName, string SaveFileName, string TargetSvrInstance)
@@ -1341,10 +1353,16 @@ namespace DbBackup
                 cn.ServerInstance = TargetSvrInstance;
 
                 //ログインID、パスワード情報
-                cn.LoginSecure = false;
+                cn.LoginSecure = ClsCommon.CON_WIN == "True";
                 cn.Login = ClsCommon.CON_UID;
                 cn.Password = ClsCommon.CON_PW;
                 //2021/06/04無名ユーザーLOGIN対策 END
+
+                //frmMainから呼ばれた際は受け取った接続文字列で接続
+                if (this.strConnectString != "")
+                {
+                    cn.ConnectionString = this.strConnectString;
+                }
 
                 Server smosvr = new Server(cn);
 
@@ -1370,7 +1388,7 @@ namespace DbBackup
                 Database smodb = smosvr.Databases[TargetDbName];
 
                 //ログファイル準備
-                StreamWriter sw = new StreamWriter(SaveFileName + @"\" + "View.log", false, Encoding.GetEncoding("shift_jis"));
+                using StreamWriter sw = new StreamWriter(SaveFileName + @"\" + "View.log", false, Encoding.GetEncoding("shift_jis"));
 
                 sw.Write("View Log (Status:View名.sql)" + DateTime.Now.ToString() + System.Environment.NewLine);
                 sw.Write("※Status:0=同一、1=差異あり、None=オリジナル無し" + System.Environment.NewLine);
@@ -1441,7 +1459,7 @@ namespace DbBackup
             }
             finally
             {
-                Cursor.Current = Cursors.WaitCursor;
+                Cursor.Current = Cursors.Default;
             }
         }
         private bool TableExp(string TargetDbName, string SaveFileName, string TargetSvrInstance)
@@ -1458,10 +1476,16 @@ namespace DbBackup
                 cn.ServerInstance = TargetSvrInstance;
 
                 //ログインID、パスワード情報
-                cn.LoginSecure = false;
+                cn.LoginSecure = ClsCommon.CON_WIN == "True";
                 cn.Login = ClsCommon.CON_UID;
                 cn.Password = ClsCommon.CON_PW;
                 //2021/06/04無名ユーザーLOGIN対策 END
+
+                //frmMainから呼ばれた際は受け取った接続文字列で接続
+                if (this.strConnectString != "")
+                {
+                    cn.ConnectionString = this.strConnectString;
+                }
 
                 Server smosvr = new Server(cn);
 
@@ -1487,7 +1511,7 @@ namespace DbBackup
                 Database smodb = smosvr.Databases[TargetDbName];
 
                 //ログファイル準備
-                StreamWriter sw = new StreamWriter(SaveFileName + @"\" + "Table.log", false, Encoding.GetEncoding("shift_jis"));
+                using StreamWriter sw = new StreamWriter(SaveFileName + @"\" + "Table.log", false, Encoding.GetEncoding("shift_jis"));
 
                 sw.Write("Table Log (Status:Table名.sql)" + DateTime.Now.ToString() + System.Environment.NewLine);
                 sw.Write("※Status:0=同一、1=差異あり、None=オリジナル無し" + System.Environment.NewLine);
@@ -1558,7 +1582,7 @@ namespace DbBackup
             }
             finally
             {
-                Cursor.Current = Cursors.WaitCursor;
+                Cursor.Current = Cursors.Default;
             }
         }
 
@@ -1634,6 +1658,8 @@ namespace DbBackup
             System.Windows.Forms.Application.DoEvents();
             if (this.bAutoFlg == true)
             {
+                //表示時の1回のみ(失敗後に再びアクティブになっても繰り返さない)
+                this.Activated -= FrmDbBackup_Activated;
                 BackupButton.PerformClick();
             }
         }

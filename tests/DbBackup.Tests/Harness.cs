@@ -65,9 +65,9 @@ namespace DbBackup.Tests
             throw new TimeoutException("FrmDbBackup did not open");
         }
 
-        public void Start()
+        public void Start(params string[] args)
         {
-            form = Run(new string[0]);
+            form = Run(args);
             form.Invoke(new Action(() =>
             {
                 var timer = new System.Windows.Forms.Timer { Interval = 100 };

@@ -3,6 +3,8 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading;
+using System.Windows.Forms;
 using Xunit;
 
 namespace DbBackup.Tests
@@ -32,7 +34,7 @@ namespace DbBackup.Tests
             {
                 app.Start();
                 app.Click("BtnSqlList");
-                Assert.Contains(Harness.Server, app.Get(f => ((System.Windows.Forms.ComboBox)Harness.Find(f, "CmbSvrInstance")).Items.Cast<string>().ToList()));
+                Assert.Contains(Harness.Server, app.Get(f => ((ComboBox)Harness.Find(f, "CmbSvrInstance")).Items.Cast<string>().ToList()));
             }
         }
 
@@ -177,12 +179,25 @@ namespace DbBackup.Tests
         [Fact]
         public void AutomaticBackup_FromArguments_WritesNamedBackupAndExits()
         {
-            string save = Harness.NewFolder();
+            //保存先のフォルダー名が DB 名でも、付加名称が付くのはファイル名だけ
+            string save = Path.Combine(Harness.NewFolder(), "StockDb");
             using (var app = new Harness())
             {
                 var process = app.Child("DbBackup.exe", $"Data Source={Harness.Server};Initial Catalog=master;User ID=sa;Password={Harness.Password}", "StockDb", save, "auto", "完全", "自動新規");
                 Assert.True(process.HasExited);
                 Assert.StartsWith("StockDb FULL", Sets(Path.Combine(save, "StockDb_auto.bak")).Single());
+            }
+
+            //失敗したバックアップは画面が再びアクティブになっても繰り返さない
+            using (var app = new Harness())
+            {
+                app.Start($"Data Source={Harness.Server};Initial Catalog=master;User ID=sa;Password={Harness.Password}", "NoFullDb", save, "auto", "差分", "自動追記");
+                for (int i = 0; i < 50 && !app.Get(f => app.Messages.Contains("バックアップが失敗しました。")); i++) Thread.Sleep(100);
+                app.On(f => f.WindowState = FormWindowState.Minimized);
+                Thread.Sleep(500);
+                app.On(f => f.WindowState = FormWindowState.Normal);
+                Thread.Sleep(2000);
+                Assert.Single(app.Get(f => app.Messages.Where(m => m == "バックアップが失敗しました。").ToList()));
             }
         }
 
