@@ -35,7 +35,7 @@ namespace DbBackup
             this.TxtSaveFld = new System.Windows.Forms.TextBox();
             this.label3 = new System.Windows.Forms.Label();
             this.label4 = new System.Windows.Forms.Label();
-            this.button1 = new System.Windows.Forms.Button();
+            this.BtnBrowse = new System.Windows.Forms.Button();
             this.ChkWithDateFld = new System.Windows.Forms.CheckBox();
             this.chkLbTargetDB = new System.Windows.Forms.CheckedListBox();
             this.label5 = new System.Windows.Forms.Label();
@@ -129,15 +129,15 @@ namespace DbBackup
             this.label4.Text = "※保存先：フォルダー　Ex: [\\\\192.168.0.100\\フォルダー] / [サーバー内のドライブ:\\フォルダー]  ※サーバ" +
     "ー上のパス";
             // 
-            // button1
+            // BtnBrowse
             // 
-            this.button1.Location = new System.Drawing.Point(699, 70);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(44, 23);
-            this.button1.TabIndex = 8;
-            this.button1.Text = "参照";
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new System.EventHandler(this.button1_Click);
+            this.BtnBrowse.Location = new System.Drawing.Point(699, 70);
+            this.BtnBrowse.Name = "BtnBrowse";
+            this.BtnBrowse.Size = new System.Drawing.Size(44, 23);
+            this.BtnBrowse.TabIndex = 8;
+            this.BtnBrowse.Text = "参照";
+            this.BtnBrowse.UseVisualStyleBackColor = true;
+            this.BtnBrowse.Click += new System.EventHandler(this.BtnBrowse_Click);
             // 
             // ChkWithDateFld
             // 
@@ -468,7 +468,7 @@ namespace DbBackup
             this.Controls.Add(this.label5);
             this.Controls.Add(this.chkLbTargetDB);
             this.Controls.Add(this.ChkWithDateFld);
-            this.Controls.Add(this.button1);
+            this.Controls.Add(this.BtnBrowse);
             this.Controls.Add(this.label4);
             this.Controls.Add(this.label3);
             this.Controls.Add(this.TxtSaveFld);
@@ -498,7 +498,7 @@ namespace DbBackup
         private System.Windows.Forms.TextBox TxtSaveFld;
         private System.Windows.Forms.Label label3;
         private System.Windows.Forms.Label label4;
-        private System.Windows.Forms.Button button1;
+        private System.Windows.Forms.Button BtnBrowse;
         private System.Windows.Forms.CheckBox ChkWithDateFld;
         private System.Windows.Forms.CheckedListBox chkLbTargetDB;
         private System.Windows.Forms.Label label5;

@@ -552,7 +552,7 @@ namespace DbBackup
             }
         }
 
-        private void button1_Click(object sender, EventArgs e)
+        private void BtnBrowse_Click(object sender, EventArgs e)
         {
             try
             {

@@ -64,7 +64,7 @@ namespace DbBackup.Tests
             {
                 app.Start();
                 app.BrowseTo = Path.Combine(folder, "chosen");
-                app.Click("button1");
+                app.Click("BtnBrowse");
                 Assert.Equal(Path.Combine(folder, "chosen"), app.Text("TxtSaveFld"));
             }
         }
