@@ -55,12 +55,12 @@ namespace DbBackup
             {
                 //_Args[4] -> 差分/完全
                 //_Args[5] -> 先頭2文字が自動指定、続く2文字が制御対象
-                strBkType = _Args[5].ToString().Substring(0, 2);
-                strDbAddNew = _Args[5].ToString().Substring(2, 2);
+                strBkType = _Args[5].Substring(0, 2);
+                strDbAddNew = _Args[5].Substring(2, 2);
 
                 bBkType = _Args[4] == "差分";
-                bDbAddNew = strDbAddNew.ToString() == "新規";
-                bAutoFlg = strBkType.ToString() == "自動";
+                bDbAddNew = strDbAddNew == "新規";
+                bAutoFlg = strBkType == "自動";
             }
         }
         public FrmDbBackup()
@@ -193,8 +193,8 @@ namespace DbBackup
             {
                 MessageBox.Show(ex.Message, "エラー");
 
-                ini["LOG", "Message"] = ex.Message.ToString();
-                ini["LOG", "StackTrace"] = ex.StackTrace.ToString();
+                ini["LOG", "Message"] = ex.Message;
+                ini["LOG", "StackTrace"] = ex.StackTrace;
             }
             finally
             {                
@@ -465,8 +465,8 @@ namespace DbBackup
             {
                 MessageBox.Show(ex.Message, "エラー" + ex.Message);
 
-                Ini["LOG", "Message"] = ex.Message.ToString();
-                Ini["LOG", "StackTrace"] = ex.StackTrace.ToString();
+                Ini["LOG", "Message"] = ex.Message;
+                Ini["LOG", "StackTrace"] = ex.StackTrace;
                 return false;
             }
             finally
@@ -677,10 +677,9 @@ namespace DbBackup
                     strFileWizard = ClsCommon.WkBackupFileName;
 
                     //Directorが存在しない場合は新規でFolder作成
-                    string strFile = strFileWizard;
-                    if (!Directory.Exists(strFile))
+                    if (!Directory.Exists(strFileWizard))
                     {
-                        Directory.CreateDirectory(strFile);
+                        Directory.CreateDirectory(strFileWizard);
                     }
 
                     this.Text = "ストアド移出中:" + TargetDbName;
@@ -877,10 +876,10 @@ namespace DbBackup
                 //スタートの位置を比較（1行目以降を比較するためにスタート位置をそろえる）
                 txtOri = System.IO.File.ReadAllText(ClsCommon.WkBackupFld + "\\" + OriginalFld + "\\" + TargetSrcName, Encoding.GetEncoding("Shift_JIS"));
 
-                int txSrc = txtSrc.ToString().IndexOf(System.Environment.NewLine);
-                int txOri = txtOri.ToString().IndexOf(System.Environment.NewLine);
+                int txSrc = txtSrc.IndexOf(System.Environment.NewLine);
+                int txOri = txtOri.IndexOf(System.Environment.NewLine);
 
-                return string.Compare(txtSrc.ToString(), txSrc, txtOri.ToString(), txOri, txtSrc.ToString().Length).ToString();
+                return string.Compare(txtSrc, txSrc, txtOri, txOri, txtSrc.Length).ToString();
             }
             else
             {
@@ -949,10 +948,9 @@ namespace DbBackup
                     strFileWizard = ClsCommon.WkBackupFileName;
 
                     //Directorが存在しない場合は新規でFolder作成
-                    string strFile = strFileWizard;
-                    if (!Directory.Exists(strFile))
+                    if (!Directory.Exists(strFileWizard))
                     {
-                        Directory.CreateDirectory(strFile);
+                        Directory.CreateDirectory(strFileWizard);
                     }
 
                     //対象DBタイトルにファイル名入力
@@ -1058,10 +1056,9 @@ namespace DbBackup
                     strFileWizard = ClsCommon.WkBackupFileName;
 
                     //Directorが存在しない場合は新規でFolder作成
-                    string strFile = strFileWizard;
-                    if (!Directory.Exists(strFile))
+                    if (!Directory.Exists(strFileWizard))
                     {
-                        Directory.CreateDirectory(strFile);
+                        Directory.CreateDirectory(strFileWizard);
                     }
 
                     this.Text = "ビュー移出中:" + TargetDbName;
@@ -1165,10 +1162,9 @@ namespace DbBackup
                     strFileWizard = ClsCommon.WkBackupFileName;
 
                     //Directorが存在しない場合は新規でFolder作成
-                    string strFile = strFileWizard;
-                    if (!Directory.Exists(strFile))
+                    if (!Directory.Exists(strFileWizard))
                     {
-                        Directory.CreateDirectory(strFile);
+                        Directory.CreateDirectory(strFileWizard);
                     }
 
                     this.Text = "テーブル移出中:" + TargetDbName;
