@@ -160,11 +160,11 @@ namespace DbBackup
                     this.Text = "バックアップ中:" + TargetDbName;
 
                     //---------バックアップ形式と制御対象-------------
-                    bool iBkType = cmb_BkType.Text == "差分";       //差分はTRUE
-                    bool iDbAddNew = cmb_DbAddNew.Text == "新規";   //新規はTRUE
+                    bool bIncremental = cmb_BkType.Text == "差分";       //差分はTRUE
+                    bool bInitialize = cmb_DbAddNew.Text == "新規";   //新規はTRUE
                     
                     //関数呼び出し
-                    if (!BackupDb(TargetDbName.ToString(), strFileWizard, ClsCommon.WkSvrInstance, iBkType, iDbAddNew))
+                    if (!BackupDb(TargetDbName.ToString(), strFileWizard, ClsCommon.WkSvrInstance, bIncremental, bInitialize))
                     {
                         iRes = iRes + 1;
                     }
@@ -724,7 +724,7 @@ namespace DbBackup
                 this.Text = "DbBackup";
             }
         }
-        private bool SPExp(string TargetDbName, string SaveFileName, string TargetSvrInstance)
+        private bool SPExp(string TargetDbName, string SaveFolder, string TargetSvrInstance)
         {
             //2021/05/20
             try
@@ -773,7 +773,7 @@ namespace DbBackup
                 Database smodb = smosvr.Databases[TargetDbName];
 
                 //ログファイル準備
-                using StreamWriter sw = new StreamWriter(SaveFileName + @"\" + "StoredProcedure.log", false, Encoding.GetEncoding("shift_jis"));
+                using StreamWriter sw = new StreamWriter(SaveFolder + @"\" + "StoredProcedure.log", false, Encoding.GetEncoding("shift_jis"));
                 sw.Write("StoredProcedure Log (Status:StoredProcedure名.sql)" + DateTime.Now.ToString() + System.Environment.NewLine);
                 sw.Write("※Status:0=同一、1=差異あり、None=オリジナル無し" + System.Environment.NewLine);
                 sw.Write("S:Name" + System.Environment.NewLine);
@@ -808,7 +808,7 @@ namespace DbBackup
                     }
 
                     //保存ファイル指定
-                    s.Options.FileName = SaveFileName + "\\" + storedProcedure.Name + ".sql";
+                    s.Options.FileName = SaveFolder + "\\" + storedProcedure.Name + ".sql";
 
                     var objs = new System.Collections.Generic.List<SqlSmoObject>();
                     objs.Add(storedProcedure);
@@ -818,7 +818,7 @@ namespace DbBackup
 
                     //Orginalのチェック
                     string wkRes;
-                    wkRes = CheckOriginal(SaveFileName + "\\" + storedProcedure.Name + ".sql", storedProcedure.Name + ".sql", "StoredProcedure");
+                    wkRes = CheckOriginal(SaveFolder + "\\" + storedProcedure.Name + ".sql", storedProcedure.Name + ".sql", "StoredProcedure");
                     sw.Write(wkRes + ":" + storedProcedure.Name + ".sql" + System.Environment.NewLine);
 
                     iProc = iProc + 1;
@@ -1212,7 +1212,7 @@ namespace DbBackup
             }
         }
 
-        private bool UFExp(string TargetDbName, string SaveFileName, string TargetSvrInstance)
+        private bool UFExp(string TargetDbName, string SaveFolder, string TargetSvrInstance)
         {
             //2021/05/20
             try
@@ -1261,7 +1261,7 @@ namespace DbBackup
                 Database smodb = smosvr.Databases[TargetDbName];
 
                 //ログファイル準備
-                using StreamWriter sw = new StreamWriter(SaveFileName + @"\" + "UserDefinedFunction.log", false, Encoding.GetEncoding("shift_jis"));
+                using StreamWriter sw = new StreamWriter(SaveFolder + @"\" + "UserDefinedFunction.log", false, Encoding.GetEncoding("shift_jis"));
 
                 sw.Write("UserDefinedFunction Log (Status:UserDefinedFunction名.sql)" + DateTime.Now.ToString() + System.Environment.NewLine);
                 sw.Write("※Status:0=同一、1=差異あり、None=オリジナル無し" + System.Environment.NewLine);
@@ -1291,7 +1291,7 @@ namespace DbBackup
                     }
 
                     //保存ファイル指定
-                    s.Options.FileName = SaveFileName + "\\" + smObj.Name + ".sql";
+                    s.Options.FileName = SaveFolder + "\\" + smObj.Name + ".sql";
 
                     var objs = new System.Collections.Generic.List<SqlSmoObject>();
                     objs.Add(smObj);
@@ -1301,7 +1301,7 @@ namespace DbBackup
 
                     //Orginalのチェック
                     string wkRes;
-                    wkRes = CheckOriginal(SaveFileName + "\\" + smObj.Name + ".sql", smObj.Name + ".sql", "UserDefinedFunction");
+                    wkRes = CheckOriginal(SaveFolder + "\\" + smObj.Name + ".sql", smObj.Name + ".sql", "UserDefinedFunction");
                     sw.Write(wkRes + ":" + smObj.Name + ".sql" + System.Environment.NewLine);
 
                     iProc = iProc + 1;
@@ -1335,7 +1335,7 @@ namespace DbBackup
                 Cursor.Current = Cursors.Default;
             }
         }
-        private bool ViewExp(string TargetDbName, string SaveFileName, string TargetSvrInstance)
+        private bool ViewExp(string TargetDbName, string SaveFolder, string TargetSvrInstance)
         {
             //2021/05/20
             try
@@ -1384,7 +1384,7 @@ namespace DbBackup
                 Database smodb = smosvr.Databases[TargetDbName];
 
                 //ログファイル準備
-                using StreamWriter sw = new StreamWriter(SaveFileName + @"\" + "View.log", false, Encoding.GetEncoding("shift_jis"));
+                using StreamWriter sw = new StreamWriter(SaveFolder + @"\" + "View.log", false, Encoding.GetEncoding("shift_jis"));
 
                 sw.Write("View Log (Status:View名.sql)" + DateTime.Now.ToString() + System.Environment.NewLine);
                 sw.Write("※Status:0=同一、1=差異あり、None=オリジナル無し" + System.Environment.NewLine);
@@ -1414,7 +1414,7 @@ namespace DbBackup
                     }
 
                     //保存ファイル指定
-                    s.Options.FileName = SaveFileName + "\\" + smObj.Name + ".sql";
+                    s.Options.FileName = SaveFolder + "\\" + smObj.Name + ".sql";
 
                     var objs = new System.Collections.Generic.List<SqlSmoObject>();
                     objs.Add(smObj);
@@ -1424,7 +1424,7 @@ namespace DbBackup
 
                     //Orginalのチェック
                     string wkRes;
-                    wkRes = CheckOriginal(SaveFileName + "\\" + smObj.Name + ".sql", smObj.Name + ".sql", "View");
+                    wkRes = CheckOriginal(SaveFolder + "\\" + smObj.Name + ".sql", smObj.Name + ".sql", "View");
                     sw.Write(wkRes + ":" + smObj.Name + ".sql" + System.Environment.NewLine);
 
                     iProc = iProc + 1;
@@ -1458,7 +1458,7 @@ namespace DbBackup
                 Cursor.Current = Cursors.Default;
             }
         }
-        private bool TableExp(string TargetDbName, string SaveFileName, string TargetSvrInstance)
+        private bool TableExp(string TargetDbName, string SaveFolder, string TargetSvrInstance)
         {
             //2021/05/20
             try
@@ -1507,7 +1507,7 @@ namespace DbBackup
                 Database smodb = smosvr.Databases[TargetDbName];
 
                 //ログファイル準備
-                using StreamWriter sw = new StreamWriter(SaveFileName + @"\" + "Table.log", false, Encoding.GetEncoding("shift_jis"));
+                using StreamWriter sw = new StreamWriter(SaveFolder + @"\" + "Table.log", false, Encoding.GetEncoding("shift_jis"));
 
                 sw.Write("Table Log (Status:Table名.sql)" + DateTime.Now.ToString() + System.Environment.NewLine);
                 sw.Write("※Status:0=同一、1=差異あり、None=オリジナル無し" + System.Environment.NewLine);
@@ -1537,7 +1537,7 @@ namespace DbBackup
                     }
 
                     //保存ファイル指定
-                    s.Options.FileName = SaveFileName + "\\" + smObj.Name + ".sql";
+                    s.Options.FileName = SaveFolder + "\\" + smObj.Name + ".sql";
 
                     var objs = new System.Collections.Generic.List<SqlSmoObject>();
                     objs.Add(smObj);
@@ -1547,7 +1547,7 @@ namespace DbBackup
 
                     //Orginalのチェック
                     string wkRes;
-                    wkRes = CheckOriginal(SaveFileName + "\\" + smObj.Name + ".sql", smObj.Name + ".sql", "Table");
+                    wkRes = CheckOriginal(SaveFolder + "\\" + smObj.Name + ".sql", smObj.Name + ".sql", "Table");
                     sw.Write(wkRes + ":" + smObj.Name + ".sql" + System.Environment.NewLine);
 
                     iProc = iProc + 1;
